@@ -65,7 +65,7 @@ namespace EmailParserService
 
         /// <summary>
         /// Writes the current static fields to the shared settings file, creating its folders
-        /// first; any failure is swallowed.
+        /// first; any failure reaches the caller.
         /// </summary>
         public static void SaveSettings()
         {
@@ -85,21 +85,22 @@ namespace EmailParserService
 
                 // FileMode.Create truncates an existing file, so a failed Serialize can leave a
                 // partial or empty file that LoadSettings then ignores.
-                System.IO.FileStream save_state = new System.IO.FileStream(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\FrozenFrog Software\AutomatedEmailParser\ServiceSettings.xml", System.IO.FileMode.Create);
-                XmlSerializer state_serializer = new XmlSerializer(typeof(SerializableState));
-                SerializableState current_state = new SerializableState();
+                using (System.IO.FileStream save_state = new System.IO.FileStream(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\FrozenFrog Software\AutomatedEmailParser\ServiceSettings.xml", System.IO.FileMode.Create))
+                {
+                    XmlSerializer state_serializer = new XmlSerializer(typeof(SerializableState));
+                    SerializableState current_state = new SerializableState();
 
-                current_state.configuration_folder_path = configuration_folder_path;
-                current_state.autorun = autorun;
-                current_state.autorun_seconds_interval = autorun_seconds_interval;
+                    current_state.configuration_folder_path = configuration_folder_path;
+                    current_state.autorun = autorun;
+                    current_state.autorun_seconds_interval = autorun_seconds_interval;
 
-                state_serializer.Serialize(save_state, current_state);
-                // Not reached if Serialize throws, so the stream stays open until finalized.
-                save_state.Close();
+                    state_serializer.Serialize(save_state, current_state);
+                }
             }
             catch
             {
-                // Any errors, just fail silently
+                // Callers must learn that the settings were not saved
+                throw;
             }
         }
     }
