@@ -69,38 +69,30 @@ namespace EmailParserService
         /// </summary>
         public static void SaveSettings()
         {
-            try
+            // Check for existence/create service configuration directory
+            if (!System.IO.Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\FrozenFrog Software"))
             {
-                // Check for existence/create service configuration directory
-                if (!System.IO.Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\FrozenFrog Software"))
-                {
-                    // Parent must exist before the child folder below; CreateDirectory would
-                    // create both, the checks are just explicit.
-                    System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\FrozenFrog Software");
-                }
-                if (!System.IO.Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\FrozenFrog Software\AutomatedEmailParser"))
-                {
-                    System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\FrozenFrog Software\AutomatedEmailParser");
-                }
-
-                // FileMode.Create truncates an existing file, so a failed Serialize can leave a
-                // partial or empty file that LoadSettings then ignores.
-                using (System.IO.FileStream save_state = new System.IO.FileStream(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\FrozenFrog Software\AutomatedEmailParser\ServiceSettings.xml", System.IO.FileMode.Create))
-                {
-                    XmlSerializer state_serializer = new XmlSerializer(typeof(SerializableState));
-                    SerializableState current_state = new SerializableState();
-
-                    current_state.configuration_folder_path = configuration_folder_path;
-                    current_state.autorun = autorun;
-                    current_state.autorun_seconds_interval = autorun_seconds_interval;
-
-                    state_serializer.Serialize(save_state, current_state);
-                }
+                // Parent must exist before the child folder below; CreateDirectory would
+                // create both, the checks are just explicit.
+                System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\FrozenFrog Software");
             }
-            catch
+            if (!System.IO.Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\FrozenFrog Software\AutomatedEmailParser"))
             {
-                // Callers must learn that the settings were not saved
-                throw;
+                System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\FrozenFrog Software\AutomatedEmailParser");
+            }
+
+            // FileMode.Create truncates an existing file, so a failed Serialize can leave a
+            // partial or empty file that LoadSettings then ignores.
+            using (System.IO.FileStream save_state = new System.IO.FileStream(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\FrozenFrog Software\AutomatedEmailParser\ServiceSettings.xml", System.IO.FileMode.Create))
+            {
+                XmlSerializer state_serializer = new XmlSerializer(typeof(SerializableState));
+                SerializableState current_state = new SerializableState();
+
+                current_state.configuration_folder_path = configuration_folder_path;
+                current_state.autorun = autorun;
+                current_state.autorun_seconds_interval = autorun_seconds_interval;
+
+                state_serializer.Serialize(save_state, current_state);
             }
         }
     }
